@@ -8,7 +8,7 @@ using Com.HP.App.HPToolkit.HPDevice;
 using Com.HP.HPXML;
 using Com.HP.HPXML.Mapper;
 using Com.HP.App.HPTools;
-using Com.HP.App.AppConstants;
+using HPDebug = Com.HP.App.HPTools.HPDebug;
 
 
 namespace Com.HP.App.Alerts
@@ -100,10 +100,10 @@ namespace Com.HP.App.Alerts
                             3, token.LedmErrorCode.productStatusAlertID.ToString());
 
                         // A new client is made for each send, using the current server value and
-                        // the Windows credentials of the running user. A failure in Send is not
+                        // the default network credentials of the running user. A failure in Send is not
                         // caught here, so when address 1 fails, address 2 is never tried.
                         SmtpClient smtpClient = new SmtpClient(_smtpServer);
-                        smtpClient.UseDefaultCredentials = true;
+                        smtpClient.Credentials = System.Net.CredentialCache.DefaultNetworkCredentials;
                         smtpClient.Send(message);
                     }
                 }
@@ -126,7 +126,7 @@ namespace Com.HP.App.Alerts
                             3, token.LedmErrorCode.productStatusAlertID.ToString());
 
                         SmtpClient smtpClient2 = new SmtpClient(_smtpServer);
-                        smtpClient2.UseDefaultCredentials = true;
+                        smtpClient2.Credentials = System.Net.CredentialCache.DefaultNetworkCredentials;
                         smtpClient2.Send(message2);
                     }
                 }

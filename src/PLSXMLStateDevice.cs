@@ -7,6 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Com.HP.App.HPAppTools;
 using Com.HP.App.HPTools.HPDebug;
+using HPDebug = Com.HP.App.HPTools.HPDebug;
 using Com.HP.HPXML.PLSXML;
 
 namespace Com.HP.App.Alerts
