@@ -48,11 +48,12 @@ namespace Com.HP.App.Alerts
 			MaximizeBox = false;
 			MinimizeBox = false;
 
-			((PictureBox)AddControl(new PictureBox(), 10, 10, 32, 32, null)).Image = warningImage;
+			// Panels hold the pictures: Mono's PictureBox draws none.
+			AddControl(new Panel(), 10, 10, 32, 32, null).BackgroundImage = warningImage;
 			AddControl(new Label(), 50, 10, 260, 32, alertInfo.FriendlyName + "\r\n" + alertInfo.DevModel);
-			PictureBox picture = (PictureBox)AddControl(new PictureBox(), 320, 10, 100, 100, null);
-			picture.SizeMode = PictureBoxSizeMode.Zoom;
-			picture.Image = deviceImage;
+			Control picture = AddControl(new Panel(), 320, 10, 100, 100, null);
+			picture.BackgroundImageLayout = ImageLayout.Zoom;
+			picture.BackgroundImage = deviceImage;
 			AddControl(new Label(), 10, 50, 300, 50, alertInfo.ShortDescription).Font = new Font(Font, FontStyle.Bold);
 			AddControl(new Label(), 10, 105, 300, 55, alertInfo.LongDescription);
 
