@@ -102,9 +102,11 @@ namespace Com.HP.App.Alerts
                         // A new client is made for each send, using the current server value and
                         // the default network credentials of the running user. A failure in Send is not
                         // caught here, so when address 1 fails, address 2 is never tried.
-                        SmtpClient smtpClient = new SmtpClient(_smtpServer);
-                        smtpClient.Credentials = System.Net.CredentialCache.DefaultNetworkCredentials;
-                        smtpClient.Send(message);
+                        using (SmtpClient smtpClient = new SmtpClient(_smtpServer))
+                        {
+                            smtpClient.Credentials = System.Net.CredentialCache.DefaultNetworkCredentials;
+                            smtpClient.Send(message);
+                        }
                     }
                 }
 
@@ -125,9 +127,11 @@ namespace Com.HP.App.Alerts
                         HPDebug.DebugOutput.WriteLine("EmailAlerts.SendEmail(), sending {0} message for e-mail address 2",
                             3, token.LedmErrorCode.productStatusAlertID.ToString());
 
-                        SmtpClient smtpClient2 = new SmtpClient(_smtpServer);
-                        smtpClient2.Credentials = System.Net.CredentialCache.DefaultNetworkCredentials;
-                        smtpClient2.Send(message2);
+                        using (SmtpClient smtpClient2 = new SmtpClient(_smtpServer))
+                        {
+                            smtpClient2.Credentials = System.Net.CredentialCache.DefaultNetworkCredentials;
+                            smtpClient2.Send(message2);
+                        }
                     }
                 }
             }
