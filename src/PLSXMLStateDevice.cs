@@ -238,7 +238,7 @@ namespace Com.HP.App.Alerts
 			alertInfo.DevModel = ClientDevice.ModelName;
 			alertInfo.AlertURLText = stringFactory.GetString("res_Alert_Settings");
 			alertInfo.AlertURL = stringFactory.GetString("res_Alert_Settings");
-			alertInfo.HelpURL = token.HelpLinkCode;;
+			alertInfo.HelpURL = token.HelpLinkCode;
 			alertInfo.HelpURLText = token.HelpLinkCode;
 
 
@@ -749,7 +749,7 @@ namespace Com.HP.App.Alerts
 				{
 					if (alertTree.DeviceReady != 1)
 					{
-						alertingPrinterTree = (AlertTree)alertTree;
+						alertingPrinterTree = alertTree;
 					}
 				}				
 			}
@@ -784,7 +784,7 @@ namespace Com.HP.App.Alerts
 				{
 					if (alertTree.DeviceReady == 1)
 					{
-						alertingPrinterTree = (AlertTree)alertTree;
+						alertingPrinterTree = alertTree;
 					}
 				}				
 			}
