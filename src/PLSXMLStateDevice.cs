@@ -725,7 +725,7 @@ namespace Com.HP.App.Alerts
 
 		/// <summary>
 		/// Returns the tree only when the device reports DeviceReady other than 1. A ready device,
-		/// a fetch error text in x, a null tree or an exception all give null, so callers cannot
+		/// a fetch error text, a null tree or an exception all give null, so callers cannot
 		/// tell a failure from a ready device.
 		/// </summary>
 		protected AlertTree CheckPrinterAlertState()
@@ -733,7 +733,7 @@ namespace Com.HP.App.Alerts
 			HPDebug.DebugOutput.WriteLine("StateDevice({0}) CheckPrinterAlertState >>", DebugLevel.Alerts, DevPort);
 			AlertTree alertingPrinterTree = null;
 
-			string x;
+			string error;
             
 			// Get the most recent alert tree.
 			HPDebug.DebugOutput.WriteLine("StateDevice({0}) CheckPrinterAlertState :: Getting alerts tree for processing from the device." , DebugLevel.Alerts,DevPort);
@@ -744,8 +744,8 @@ namespace Com.HP.App.Alerts
 			{                
 				// The out string carries an error text from the fetch. A non-null value means the
 				// tree is discarded even if one came back.
-				alertTree = (AlertTree)AppUtilities.GetDynamicObject(_clientDevice,"AlertTree", -1, out x);
-				if (x == null && alertTree != null)
+				alertTree = (AlertTree)AppUtilities.GetDynamicObject(_clientDevice,"AlertTree", -1, out error);
+				if (error == null && alertTree != null)
 				{
 					if (alertTree.DeviceReady != 1)
 					{
@@ -778,9 +778,9 @@ namespace Com.HP.App.Alerts
 
             try
 			{
-			    string x;
-			    AlertTree alertTree = (AlertTree)AppUtilities.GetDynamicObject(ClientDevice, "AlertTree", -1, out x);													 
-				if (x == null && alertTree != null)
+			    string error;
+			    AlertTree alertTree = (AlertTree)AppUtilities.GetDynamicObject(ClientDevice, "AlertTree", -1, out error);													 
+				if (error == null && alertTree != null)
 				{
 					if (alertTree.DeviceReady == 1)
 					{
